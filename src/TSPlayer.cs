@@ -79,6 +79,8 @@ public class TSPlayer : MonoBehaviour {
         collider.enabled = true;
         // Detached so the destination marker does not move along with the ship.
         moveTo.transform.parent = null;
+        // The ship holds its place until TSInput gives it a destination.
+        hit.point = transform.position;
         InitPowerUpInfo();
 
         if (explosion != null) {
@@ -552,6 +554,12 @@ public class TSPlayer : MonoBehaviour {
 	}	
 
 	void Update () {
+        // Steering: the marker goes to the destination TSInput chose and the ship moves toward it.
+        if (inControl && !TSGameController.s_Instance.GameInPause()) {
+            moveTo.transform.position = hit.point;
+            transform.position = Vector3.MoveTowards(transform.position, hit.point, speed * Time.deltaTime);
+        }
+
 		// Leaving the ±8 Z band snaps the ship back to its last position inside it. If it starts
 		// outside, previousPos is still Vector3.zero.
 		if (transform.position.z > 8.0f) {
