@@ -186,7 +186,7 @@ public static class Levels
         boss.explosion = Prefab("FrigateExplosion");
         boss.forceFieldEffect = frigate.AddComponent<Forcefield>();
         boss.damageEffects = Row("DamageEffect", 5, frigate);
-        TSBullet shot = Bullet("FrigateBullet", ENEMY_FIRE, 3, 1.5f);
+        TSBullet shot = Bullet("FrigateBullet", ENEMY_FIRE, 3, 1);
         string[] turrets = { "middleL", "upperL", "lowerL", "middleR", "upperR", "lowerR" };
         for (int i = 0; i < turrets.Length; i++) {
             // The left turrets face the red side, the right ones the blue side.
