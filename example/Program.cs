@@ -110,7 +110,8 @@ static class Program
 
     static bool Simple(Type t)
     {
-        return t.IsPrimitive || t.IsEnum || t == typeof(string) || t == typeof(Vector3) || (t.IsArray && Simple(t.GetElementType()))
+        return t.IsPrimitive || t.IsEnum || t == typeof(string) || t == typeof(Vector3) || t == typeof(Sprite) || t == typeof(Material)
+            || (t.IsArray && Simple(t.GetElementType()))
             || (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>) && Simple(t.GetGenericArguments()[0]));
     }
 
