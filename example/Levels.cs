@@ -67,6 +67,9 @@ public static class Levels
             else if (f.FieldType == typeof(ParticleSystem))
                 f.SetValue(hangar, Obj(f.Name, canvas).AddComponent<ParticleSystem>());
         }
+        // The rate-us panels open on demand.
+        foreach (string panel in new[] { "rateUsPanel", "reasonPanel", "rewardPanel" })
+            ((GameObject)Host.Get(hangar, panel)).SetActive(false);
         Host.Set(hangar, "shootingIcons", Row("shootingIcon", 3, canvas));
         Host.Set(hangar, "powerUpsIcons", Row("powerUpsIcon", 4, canvas));
         Host.Set(hangar, "starsOff", Row("starOff", 5, canvas));

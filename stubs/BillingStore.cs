@@ -13,7 +13,7 @@ public static class BillingStore
     /// <summary>Host side: every product a purchase was asked for.</summary>
     public static readonly List<string> purchases = new List<string>();
 
-    /// <summary>For a test only: from now on the store answers these prices and every purchase paid.</summary>
+    /// <summary>For a test only: until the host resets, the store answers these prices and every purchase paid.</summary>
     public static void AnswerPaid(string[] productPrices, string priceCurrency)
     {
         prices = productPrices;
