@@ -106,7 +106,6 @@ namespace UnityEngine
     public struct RaycastHit
     {
         public Vector3 point { get; set; }
-        public float distance { get; set; }
         public Collider collider { get; set; }
     }
 
@@ -121,14 +120,12 @@ namespace UnityEngine
             touching.Clear();
         }
 
-        public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
+        public static void IgnoreLayerCollision(int layer1, int layer2)
         {
-            int key = Math.Min(layer1, layer2) * 32 + Math.Max(layer1, layer2);
-            if (ignore)
-                ignored.Add(key);
-            else
-                ignored.Remove(key);
+            ignored.Add(LayerPair(layer1, layer2));
         }
+
+        static int LayerPair(int a, int b) { return Math.Min(a, b) * 32 + Math.Max(a, b); }
 
         static Collider[] Colliders()
         {
@@ -147,8 +144,7 @@ namespace UnityEngine
             for (int i = 0; i < colliders.Length; i++) {
                 for (int j = i + 1; j < colliders.Length; j++) {
                     Collider a = colliders[i], b = colliders[j];
-                    int key = Math.Min(a.gameObject.layer, b.gameObject.layer) * 32 + Math.Max(a.gameObject.layer, b.gameObject.layer);
-                    if (a.gameObject == b.gameObject || ignored.Contains(key) || (!a.attachedRigidbody && !b.attachedRigidbody) || !Overlap(a, b))
+                    if (a.gameObject == b.gameObject || ignored.Contains(LayerPair(a.gameObject.layer, b.gameObject.layer)) || (!a.attachedRigidbody && !b.attachedRigidbody) || !Overlap(a, b))
                         continue;
                     current[(long)a.id << 32 | (uint)b.id] = new[] { a, b };
                 }
@@ -212,7 +208,7 @@ namespace UnityEngine
                 float t = Distance(ray, c);
                 if (t >= 0 && t <= maxDistance && t < best) {
                     best = t;
-                    hitInfo = new RaycastHit { point = ray.origin + ray.direction * t, distance = t, collider = c };
+                    hitInfo = new RaycastHit { point = ray.origin + ray.direction * t, collider = c };
                 }
             }
             return best != float.MaxValue;
