@@ -18,8 +18,8 @@ static class Program
         Levels.Start(args.Length > 0 ? args[0] : "TSHangar");
         string line;
         while ((line = Console.ReadLine()) != null) {
-            string[] words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
-            if (words.Length == 0 || words[0].StartsWith("#"))
+            string[] words = line.Split('#')[0].Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            if (words.Length == 0)
                 continue;
             try {
                 Command(words);
