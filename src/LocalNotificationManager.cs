@@ -22,7 +22,7 @@ public class LocalNotificationManager : MonoBehaviour
 	/// nothing else should live on it.
 	/// </summary>
 	void Awake(){
-		if (Singleton == null) {
+		if (Singleton == null || Singleton == this) {
 			Singleton = this;
 			DontDestroyOnLoad (this);
 		} else {

@@ -96,14 +96,15 @@ public class PadController : MonoBehaviour {
 		
 		//get controller data
 		mPadName = Input.GetJoystickNames() as string[];
-		// The count follows Unity's joystick list every frame. Slot i is read as joystick number i
-		// + 1.
-		mActivePadCount = mPadName.Length;
+		// The count follows Unity's joystick list every frame, up to the four slots. Slot i is read
+		// as joystick number i + 1.
+		mActivePadCount = Mathf.Min(mPadName.Length, mMAXCONTROLLERS);
 		
 		//read pads
 		for(int i=0;i<mActivePadCount;i++) {
 			// A name matching several entries is read more than once and the last read wins.
-			// Unmatched pads keep their old slot values.
+			// Unmatched pads keep their old slot values; an unplugged pad's empty name clears them.
+			if(mPadName[i] == "") mPadData[i] = new ControllerPacket();
 			if(mPadName[i].Contains(mPADS[0])) this.readSHIELDPAD(i);
 			if(mPadName[i].Contains(mPADS[1])) this.readXBOX360(i);
 			if(mPadName[i].Contains(mPADS[2])) this.readXBOX360(i);

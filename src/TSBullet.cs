@@ -124,7 +124,6 @@ public class TSBullet : MonoBehaviour
 				else
 					enemyScript.hitpoints -= bulletPower;
 
-				enemyScript.hitpoints -= bulletPower;
 				enemyScript.lastHitOriginator = originator;
 			}
 			else

@@ -73,9 +73,9 @@ public class TSCommons : MonoBehaviour
 
 	void Awake ()
 	{
-		// The first instance loads every stored value. Later copies, such as one in a newly loaded
-		// scene, destroy themselves.
-		if( _instance == null )
+		// The first instance loads every stored value, also when the lazy getter found it before
+		// this Awake. Later copies, such as one in a newly loaded scene, destroy themselves.
+		if( _instance == null || _instance == this )
 		{
 			_instance = this;
 			nPlays = 0;

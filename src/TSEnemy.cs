@@ -249,7 +249,7 @@ public class TSEnemy : MonoBehaviour {
         }
         
         if (rigidbody.velocity.sqrMagnitude > maxSpeed) {
-            rigidbody.velocity = rigidbody.velocity.normalized * maxSpeed;
+            rigidbody.velocity = rigidbody.velocity.normalized * Mathf.Sqrt(maxSpeed);
         }
     }
 
@@ -316,8 +316,8 @@ public class TSEnemy : MonoBehaviour {
                 StartDefaultExplosionPattern();
             }
             // The one-second wait lets the death sound and explosion trail play before the object
-            // goes.
-            yield return new WaitForSeconds(1);
+            // goes; a final explosion keeps it for the ten seconds of its flower pattern.
+            yield return new WaitForSeconds(finalExplosion ? 10.0f : 1);
             Destroy(gameObject);
         }
 

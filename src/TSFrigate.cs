@@ -33,6 +33,7 @@ public class TSFrigate : MonoBehaviour{
     public float speed = 2;
     private Vector3 direct = -Vector3.forward;
     private Vector3 orgPos;
+    private IEnumerator shootingSequence;
     [HideInInspector]
     public int debrisMultiplier = 1;
     [HideInInspector]
@@ -64,7 +65,8 @@ public class TSFrigate : MonoBehaviour{
         invunerable = true;
         initialLife = hitpoints;
         StartCoroutine(Invunerable(1.0f));
-        StartCoroutine(StartShootingSequencePattern01());
+        shootingSequence = StartShootingSequencePattern01();
+        StartCoroutine(shootingSequence);
         InvokeRepeating("ChangeDirect", 0, 1.5f);
         orgPos = transform.position;
     }
@@ -112,8 +114,8 @@ public class TSFrigate : MonoBehaviour{
                     }
                     lastExplosionId++;
                     int nb = 25 * debrisMultiplier;
-                    // Min keeps the index in range after the last stage has been passed.
-                    debrisPS.transform.position = damageEffects[Mathf.Min(lastExplosionId, nExplosions - 1)].transform.position;
+                    // The debris and the power-up come from the stage just shown.
+                    debrisPS.transform.position = damageEffects[lastExplosionId - 1].transform.position;
                     if (Random.value < 0.75f) {
                         Debug.Log ("GENERANDO FUCKING POWERUP");
                         // Power-ups drop toward either side with equal chance.
@@ -131,6 +133,7 @@ public class TSFrigate : MonoBehaviour{
     }
 
     public void StopShooting() {
+        StopCoroutine(shootingSequence);
         middleL.StopShooting();
         middleR.StopShooting();
         upperL.StopShooting();
@@ -139,7 +142,8 @@ public class TSFrigate : MonoBehaviour{
         lowerR.StopShooting();
     }
     public void StartShooting() {
-        StartCoroutine(StartShootingSequencePattern01());
+        shootingSequence = StartShootingSequencePattern01();
+        StartCoroutine(shootingSequence);
     }
 
     IEnumerator StartShootingSequencePattern01() {
@@ -171,7 +175,8 @@ public class TSFrigate : MonoBehaviour{
         lowerR.StartDefaultShootingPattern();
         yield return new WaitForSeconds(3+delayTime);
         // Starts itself again, so the volley cycle never ends on its own.
-        StartCoroutine(StartShootingSequencePattern01());
+        shootingSequence = StartShootingSequencePattern01();
+        StartCoroutine(shootingSequence);
     }
     
     void OnCollisionEnter(Collision col) {
@@ -199,9 +204,9 @@ public class TSFrigate : MonoBehaviour{
             if (audioDeath) {
                 TSSoundController.instance.Play(audioDeath, 0.5f, 1.0f, transform.position);
             }
-            // Passes a new iterator rather than the one that is running, so the volley loop may
-            // not be stopped here.
-            StopCoroutine(StartShootingSequencePattern01());
+            // Stops the running volley loop, so no turret starts firing after the bullets are
+            // cleared.
+            StopCoroutine(shootingSequence);
             TSGameController.s_Instance.DestroyFrigateBullets();
             TSGameController.s_Instance.AddPoints(points);
             TSGameController.s_Instance.bossFrigateDestroyed = true;

@@ -1048,6 +1048,7 @@ public class TSHangar : MonoBehaviour
         btnShare.SetActive(false);
         // update total coins saved.
         TSCommons.instance.UpdateTotalCoins(20);
+        RefreshTotalCoins();
 
         StartCoroutine(DoPublishOnSocialNetworks());
     }

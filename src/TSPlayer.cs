@@ -446,6 +446,8 @@ public class TSPlayer : MonoBehaviour {
         CancelShootingSystem();
         shipModel.SetActive(true);
         collider.enabled = true;
+        // Clears the flag DestroyShip set, so the next hit is not taken as a shield hit.
+        invunerable = false;
         inControl = true;
     }
 

@@ -330,7 +330,7 @@ public class BattleTests : EngineTest
         Host.Run(0.1f);
         Assert.InRange(shot.transform.position.x, -5.5f, -5.3f);
         Host.Run(0.4f);
-        Assert.Equal(3f, enemy.hitpoints);
+        Assert.Equal(4f, enemy.hitpoints);
         Assert.Equal(0, enemy.lastHitOriginator);
         Assert.True(enemy.shield.activeSelf);
         Assert.False(shot.collider.enabled);
@@ -352,7 +352,7 @@ public class BattleTests : EngineTest
         enemy.hitpoints = 10;
         TSBullet special = Put(Ship("RedShip").specialBullet, f.x, f.z - 4.5f);
         Host.Run(0.2f);
-        Assert.Equal(5f, enemy.hitpoints);
+        Assert.Equal(6f, enemy.hitpoints);
         Assert.True(special.collider.enabled && special.rocket.gameObject.activeSelf);
         Host.Run(0.3f);
         Assert.Equal(46f, frigate.hitpoints);
@@ -449,6 +449,21 @@ public class BattleTests : EngineTest
     }
 
     [Fact]
+    public void EnemyWithAFinalExplosionStaysForItsTenSecondFlowerPattern()
+    {
+        Start("TSMain");
+        Quiet();
+        TSEnemy enemy = Still(0, -5);
+        enemy.finalExplosion = true;
+        Host.Frame();
+        enemy.ForceDestroyEnemy();
+        Host.Run(9.7f);
+        Assert.NotNull(Host.Find("EnemyBullet(Clone)"));
+        Host.Run(0.5f);
+        Assert.True(enemy == null);
+    }
+
+    [Fact]
     public void EnemyAtOneHitpointOnlyShowsItsShieldAndAnUncreditedKillCountsInTheTotal()
     {
         Start("TSMain");
@@ -474,7 +489,7 @@ public class BattleTests : EngineTest
         Host.Run(1f);
         for (int i = 0; i < enemies.Length; i++) {
             float moved = enemies[i].transform.position.x - from[i];
-            Assert.InRange(Mathf.Abs(moved), 1.9f, enemies[i].maxSpeed + 0.01f);
+            Assert.InRange(Mathf.Abs(moved), 1.39f, Mathf.Sqrt(enemies[i].maxSpeed) + 0.01f);
             Assert.True(moved * enemies[i].transform.forward.x > 0);
         }
 
@@ -525,6 +540,17 @@ public class BattleTests : EngineTest
         Assert.Equal(45f, frigate.hitpoints);
         Host.Run(1f);
         Assert.Equal(new[] { -1f, 1f }, Game.frigateBullets.Select(b => (float)System.Math.Round(b.transform.forward.x)).OrderBy(x => x));
+
+        // StopShooting holds the volleys; StartShooting then runs one loop: four pairs of three shots in 12 s.
+        frigate.SetFrigateHitPoints(1000);
+        Host.Run(1.9f);
+        frigate.StopShooting();
+        int fired = Game.frigateBullets.Count;
+        Host.Run(6f);
+        Assert.Equal(fired, Game.frigateBullets.Count);
+        frigate.StartShooting();
+        Host.Run(11.9f);
+        Assert.Equal(fired + 24, Game.frigateBullets.Count);
     }
 
     [Fact]
@@ -584,6 +610,18 @@ public class BattleTests : EngineTest
         Assert.Null(Host.Find("Frigate"));
         Assert.Equal(1, TSCommons.instance.GetTotalKills());
         Assert.Equal(new[] { 0, 0, 0, 0 }, Game.kills);
+
+        // Destroyed just before a volley is due: no turret fires after the bullets are cleared.
+        Start("TSMain");
+        Host.Device("x", 512);
+        Host.Run(4.3f);
+        frigate = Get<TSFrigate>("Frigate");
+        frigate.ReduceHitPoints(49.5f);
+        f = frigate.transform.position;
+        Put(Ship("RedShip").bullet, f.x, f.z - 2.5f);
+        Host.Run(1.2f);
+        Assert.Null(Host.Find("Frigate"));
+        Assert.Empty(Game.frigateBullets);
     }
 
     // ---- job 19: asteroids ----

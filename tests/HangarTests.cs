@@ -101,6 +101,19 @@ public class HangarTests : EngineTest
         Assert.Null(Host.Find("CommonsCopy"));
         Assert.Null(Host.Find("SoundCopy"));
         Assert.Null(Host.Find("NotificationsCopy"));
+
+        // Read before their Awake, as the lazy getters allow: the first ones still load and stay.
+        Host.Reset(prefs);
+        Host.Build(() => {
+            new GameObject("TSCommons").AddComponent<TSCommons>().BatchPlugin = new GameObject("Batch").AddComponent<BatchPlugin>();
+            new GameObject("LocalNotifications").AddComponent<LocalNotificationManager>();
+            Assert.NotNull(TSCommons.instance);
+            Assert.NotNull(LocalNotificationManager.Instance);
+        });
+        Assert.Equal(2, PlayerPrefs.GetInt("Bootups"));
+        Assert.True(TSCommons.instance.IsShipUnlocked(0));
+        Host.LoadLevel("TSMenu");
+        Assert.NotNull(Host.Find("LocalNotifications"));
     }
 
     [Fact]

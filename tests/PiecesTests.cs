@@ -116,6 +116,22 @@ public class PiecesTests : EngineTest
     }
 
     [Fact]
+    public void PadsPastTheFourSlotsAreLeftOutAndAnUnpluggedPadLetsGo()
+    {
+        PadController pads = StartPads(Xbox, Xbox, Xbox, Xbox, Xbox);
+        Host.Button("joystick 1 button 0", true);
+        Host.Axis("1_X axis", 0.9f);
+        Host.Frame();
+        Assert.Equal(4, pads.PadCount());
+        Assert.True(pads.isDown(ControllerButtons.BUTA));
+
+        Host.Pad(1, "");
+        Host.Frame();
+        Assert.False(pads.isDown(ControllerButtons.BUTA));
+        Assert.Equal(0f, pads.getAnalog(ControllerAnalogs.LEFTX));
+    }
+
+    [Fact]
     public void KnownPadMatchesByNameAndAnUnknownPadIsCountedButNotRead()
     {
         PadController pads = StartPads("Afterglow Gamepad for Xbox 360 (Controller)", "Generic USB Joystick");
