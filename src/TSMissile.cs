@@ -36,13 +36,13 @@ public class TSMissile : MonoBehaviour {
         // Adds a fixed yaw offset plus a random one in [-RandomRotationOffset,
         // RandomRotationOffset] degrees. For example, offset 10 and random 5 gives a turn of 5 to
         // 15 degrees.
-        Vector3 velocity = rigidbody.rotation.eulerAngles;
+        Vector3 angles = rigidbody.rotation.eulerAngles;
 
-        velocity.y += rotationOffset + UnityEngine.Random.Range(-RandomRotationOffset, RandomRotationOffset);
-        Quaternion tt = rigidbody.rotation;
-        tt.eulerAngles = velocity;
+        angles.y += rotationOffset + UnityEngine.Random.Range(-RandomRotationOffset, RandomRotationOffset);
+        Quaternion q = rigidbody.rotation;
+        q.eulerAngles = angles;
         
-        rigidbody.rotation = tt;
+        rigidbody.rotation = q;
 
         rotTarget = rigidbody.rotation;
 
@@ -141,8 +141,8 @@ public class TSMissile : MonoBehaviour {
             return;
         }
 
-        ParticleSystem exhaust = Instantiate(explosion, transform.position, rigidbody.rotation) as ParticleSystem;
-        Destroy(exhaust.gameObject, explosion.duration);
+        ParticleSystem explosion_clone = Instantiate(explosion, transform.position, rigidbody.rotation) as ParticleSystem;
+        Destroy(explosion_clone.gameObject, explosion.duration);
 
         // The missile object is not destroyed here. It stays hidden and without a collider until
         // the lifetime timer removes it.

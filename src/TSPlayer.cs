@@ -402,8 +402,8 @@ public class TSPlayer : MonoBehaviour {
     /// </summary>
     public void DestroyShip() {
         Debug.Log("DESTROY PLAYER SHIP");
-        GameObject newParticleSystem = Instantiate(explosion, shipModel.transform.position, rigidbody.rotation) as GameObject;
-        Destroy(newParticleSystem.gameObject, 2);
+        GameObject explo = Instantiate(explosion, shipModel.transform.position, rigidbody.rotation) as GameObject;
+        Destroy(explo, 2);
 
         TSGameController.s_Instance.SetCameraShakePower(1.0f);
         TSGameController.s_Instance.loosingCondition2Player = originatorId;
@@ -487,11 +487,11 @@ public class TSPlayer : MonoBehaviour {
             case ShootingType.TripleShoot:
                 // The ±0.6 offsets are on world Z, so the two bullets do not follow the ship's
                 // rotation.
-                TSBullet firstBullet_0 = (TSBullet)Instantiate(bullet, bulletPoint.transform.position + new Vector3(0, 0, 0.6f), transform.rotation);
-                firstBullet_0.originator = originatorId;
+                TSBullet upperBullet = (TSBullet)Instantiate(bullet, bulletPoint.transform.position + new Vector3(0, 0, 0.6f), transform.rotation);
+                upperBullet.originator = originatorId;
 
-                TSBullet firstBullet_1 = (TSBullet)Instantiate(bullet, bulletPoint.transform.position - new Vector3(0, 0, 0.6f), transform.rotation);
-                firstBullet_1.originator = originatorId;
+                TSBullet lowerBullet = (TSBullet)Instantiate(bullet, bulletPoint.transform.position - new Vector3(0, 0, 0.6f), transform.rotation);
+                lowerBullet.originator = originatorId;
             break;
         }
 	}
