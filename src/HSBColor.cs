@@ -87,7 +87,7 @@ public struct HSBColor
         // About 1/360; turns degrees into a fraction, e.g. 330 -> 0.9167.
         result.h *= 0.002777778f;
         // Example: (1, 0.5, 0.5) has delta 0.5, so s = 0.5 and b = 1.
-        result.s = delta / max * 1f;
+        result.s = delta / max;
         result.b = max;
         return result;
     }
@@ -163,7 +163,7 @@ public struct HSBColor
 
     public override string ToString()
     {
-        return string.Concat(new object[] { "H:", this.h, " S:", this.s, " B:", this.b });
+        return "H:" + this.h + " S:" + this.s + " B:" + this.b;
     }
 
     /// <summary>

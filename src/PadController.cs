@@ -95,7 +95,7 @@ public class PadController : MonoBehaviour {
 		for(int i=0;i<mMAXCONTROLLERS;i++) mPadDataOld[i] = mPadData[i].Copy();
 		
 		//get controller data
-		mPadName = Input.GetJoystickNames() as string[];
+		mPadName = Input.GetJoystickNames();
 		// The count follows Unity's joystick list every frame, up to the four slots. Slot i is read
 		// as joystick number i + 1.
 		mActivePadCount = Mathf.Min(mPadName.Length, mMAXCONTROLLERS);

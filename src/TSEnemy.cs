@@ -185,8 +185,7 @@ public class TSEnemy : MonoBehaviour {
         // Spins 40 degrees around the forward axis each frame, so the spin rate depends on frame
         // rate; the Slerp below then turns the ship toward the target.
         transform.Rotate(Vector3.forward, 40);
-        Vector3 dir = target.transform.position;
-        Quaternion rot = Quaternion.LookRotation(dir-transform.position, Vector3.up);
+        Quaternion rot = Quaternion.LookRotation(target.transform.position-transform.position, Vector3.up);
         transform.rotation = Quaternion.Slerp(transform.rotation, rot, Time.deltaTime*2f);
     }
     void MovementInFreeMode()

@@ -107,10 +107,8 @@ public class TSMissile : MonoBehaviour {
         }
         transform.position = Vector3.MoveTowards(transform.position, targetPos, step);        
       
-        Vector3 targetDirection = targetPos;
- 
         // Calculate a rotation a step closer to the target and applies rotation to this object
-        Quaternion targetRotation = Quaternion.LookRotation(targetDirection - transform.position, Vector3.up);
+        Quaternion targetRotation = Quaternion.LookRotation(targetPos - transform.position, Vector3.up);
         // Facing turns gradually toward the target while position already moves straight at it, so
         // the nose lags behind the path.
         transform.rotation = Quaternion.Slerp(transform.rotation, targetRotation, Time.deltaTime * 2.0f);

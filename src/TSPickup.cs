@@ -108,7 +108,7 @@ public class TSPickup : MonoBehaviour {
 			    type = PickupType.PickupBomb;
 		    break;  
         }
-        powerUpPower *= (float) flyingDir;
+        powerUpPower *= flyingDir;
 
 		force = new Vector3 (powerUpPower, 0, 0);
 
