@@ -12,7 +12,7 @@ public class TSFrigate : MonoBehaviour{
     public TSTurret middleR;
     public TSTurret upperR;
     public TSTurret lowerR;
-    public float hitpoints = 50.0f;
+    public float hitpoints = TSCommons.FRIGATE_BASE_HIT_POINTS;
     public int points = 6000;
     public GameObject[] damageEffects;
     private int nExplosions;

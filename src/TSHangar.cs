@@ -767,9 +767,9 @@ public class TSHangar : MonoBehaviour
     /// <param name="specialPower">Special power.</param>
     public void SetSpecialPowerIcon(int specialPower)
     {
-        // The loop is fixed at 4 and expects powerUpsIcons to hold at least 4 entries.
-        // specialPower is zero-based, and any value outside 0 to 3 hides all icons.
-        for (int i = 0; i < 4; i++)
+        // The loop runs over the POWERUPS_TYPES (4) types and expects powerUpsIcons to hold that
+        // many entries. specialPower is zero-based, and any value outside 0 to 3 hides all icons.
+        for (int i = 0; i < TSCommons.POWERUPS_TYPES; i++)
         {
             if (i == specialPower)
             {

@@ -34,7 +34,7 @@ public class TSPickup : MonoBehaviour {
     Vector3 savedVelocity;
     Vector3 savedAngularVelocity;
 
-    private int powerUpLvl = 1;
+    private int powerUpLvl = DEFAULT_LEVEL;
     private PickupType type = PickupType.PickupUndefined;
 
     private void DisablePowerUpContents() {
