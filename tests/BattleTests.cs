@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
 
-/// <summary>The battle level TSMain (and TSTwoPlayers): jobs 13-21 of scope.md.</summary>
+/// <summary>The battle level TSMain (and TSTwoPlayers).</summary>
 public class BattleTests : EngineTest
 {
     static TSGameController Game { get { return TSGameController.s_Instance; } }
@@ -47,7 +47,7 @@ public class BattleTests : EngineTest
         Host.Touch(640 + x * pixelsPerUnit, 360 + z * pixelsPerUnit);
     }
 
-    // ---- job 13: game flow ----
+    // ---- game flow ----
 
     [Fact]
     public void EngageCountdownThenBothShipsFireAndTheFirstWaveSpawns()
@@ -214,7 +214,7 @@ public class BattleTests : EngineTest
         Assert.All(spawned, e => Assert.Equal("ZigZagEnemy(Clone)", e.name));
     }
 
-    // ---- job 14: player ship ----
+    // ---- player ship ----
 
     [Fact]
     public void SelectedAircraftFiresSingleDualOrTripleShots()
@@ -317,7 +317,7 @@ public class BattleTests : EngineTest
         Assert.InRange(red.transform.position.z, -8f, -7.8f);
     }
 
-    // ---- job 15: bullets ----
+    // ---- bullets ----
 
     [Fact]
     public void BulletFliesAtItsSpeedDamagesAnEnemyAndGoesAfterItsLifetime()
@@ -369,7 +369,7 @@ public class BattleTests : EngineTest
         Assert.Equal(2, TSCommons.instance.GetTimesBulletCancelled());
     }
 
-    // ---- job 16: missiles ----
+    // ---- missiles ----
 
     [Fact]
     public void MissilePowerUpLaunchesMissilesThatHomeOnTheFrigate()
@@ -429,7 +429,7 @@ public class BattleTests : EngineTest
         Assert.True(Vector3.Distance(homing.transform.position, lost) < 0.01f);
     }
 
-    // ---- job 17: enemies ----
+    // ---- enemies ----
 
     [Fact]
     public void EnemyBelowOneHitpointDiesOnContactScoringForTheShooter()
@@ -521,7 +521,7 @@ public class BattleTests : EngineTest
         Assert.Equal(1, Shots("EnemyBullet(Clone)", 3));
     }
 
-    // ---- job 18: frigate ----
+    // ---- frigate ----
 
     [Fact]
     public void FrigateSharesOneMaterialIgnoresHitsForASecondAndFiresTurretPairs()
@@ -624,7 +624,7 @@ public class BattleTests : EngineTest
         Assert.Empty(Game.frigateBullets);
     }
 
-    // ---- job 19: asteroids ----
+    // ---- asteroids ----
 
     [Fact]
     public void AsteroidLosesHitpointsToBulletsAndMissilesAndGoesAtZero()
@@ -640,7 +640,7 @@ public class BattleTests : EngineTest
         Assert.NotNull(Host.Find("AsteroidExplosion(Clone)"));
     }
 
-    // ---- job 20: power-ups ----
+    // ---- power-ups ----
 
     [Fact]
     public void PickupIsPushedToItsSideAndAShipContactActivatesItsType()
@@ -687,7 +687,7 @@ public class BattleTests : EngineTest
         Assert.True(drifting == null);
     }
 
-    // ---- job 21: touch steering ----
+    // ---- touch steering ----
 
     [Fact]
     public void TouchSteersTheNearerShipAtItsSpeedAndTheDestinationStaysAfterRelease()

@@ -10,7 +10,7 @@ using UnityEngine.Advertisements;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Jobs 1-12 of scope.md: the persistent services, the hangar and the loading screen.</summary>
+/// <summary>The persistent services, the hangar and the loading screen.</summary>
 public class HangarTests : EngineTest
 {
     const string Notifier = "com.erepublik.unitynotifications.UnityNotificationManager.";
